@@ -41,6 +41,7 @@ public class RoomManager : MonoBehaviourPunCallbacks
 
     void Awake()
     {
+        CurrentScene = Scenes.GamePlay;
         SequenceID = GDKSettings.GetCurrentSceneSequenceID(CurrentScene);
         player_won = true; // Let's just say player won until he is disqualified by the collider script or until 
                            // time passes. if time passes with disqualification, the later from last statement gamestate is set that the player has won.
@@ -78,6 +79,7 @@ public class RoomManager : MonoBehaviourPunCallbacks
         // Unity's int Range excludes the upper bound, so this picks index 0 to 8, and spawnPoint
         // needs at least nine entries.
         int randomspawn = UnityEngine.Random.Range(0, 9);
+        playerPrefab.GetComponentInChildren<Text>().text = PhotonNetwork.NickName; // Setting the name from the lobby.
         PhotonNetwork.Instantiate(playerPrefab.name, spawnPoint[randomspawn].position, Quaternion.identity, 0);// Spawning the player
         // Only the master client seeds the shared clock. The others read "StartTime" from the room
         // properties in clocktime.
@@ -99,9 +101,6 @@ public class RoomManager : MonoBehaviourPunCallbacks
         // Every client polls once a second after spawning, starting one second later, and the
         // master also counts down.
         InvokeRepeating("clocktime", 1f, 1f); // 1.0f updating the clock every second.
-        // This writes to the prefab asset, not to the spawned instance, so the label is changed on
-        // the template used for later spawns.
-        playerPrefab.GetComponentInChildren<Text>().text = PhotonNetwork.NickName; // Setting the name from the lobby.
         playerJoined = true;
     }
 
@@ -136,13 +135,13 @@ public class RoomManager : MonoBehaviourPunCallbacks
             if (timetostart > 0) // until the time remains more than 0 LETS PARTY!
             {
                 timetostart -= 1f;
-                minutes = (int)(timetostart / 60f);
-                seconds = (int)(timetostart % 60f);
-                currenttime = string.Format("{0:00}:{1:00}", minutes, seconds);
             }
             _roomprops["StartTime"] = timetostart; // timetostart is stored in the StartTime property.
             PhotonNetwork.CurrentRoom.SetCustomProperties(_roomprops); // The room property is set up and synced to everyone in the room.
         }
+        minutes = (int)(timetostart / 60f);
+        seconds = (int)(timetostart % 60f);
+        currenttime = string.Format("{0:00}:{1:00}", minutes, seconds);
         // Every client checks for zero against the synced value, so all remaining players get the
         // win at the same tick.
         if ((timetostart == 0) && player_won == true) // Times up ! great you made it till the end.
@@ -157,7 +156,6 @@ public class RoomManager : MonoBehaviourPunCallbacks
             // the time stays 0.
             CancelInvoke(); // No need to call it over and over once the game is over.
         }
-        // Only the master fills currenttime, so other clients show an empty or stale string here.
         _TimeText.text = currenttime; // showing the clock time
 
     }
