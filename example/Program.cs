@@ -16,7 +16,8 @@ public static class Program
         string line;
         while (!Application.HasQuit && (line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
-            Commands.Run(line);
+            try { Commands.Run(line); }
+            catch (Exception e) { Console.WriteLine("Can't run \"" + line + "\": " + e.Message); }
         }
     }
 }

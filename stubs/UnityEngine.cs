@@ -217,7 +217,6 @@ namespace UnityEngine
             Debug.Log("Sound: " + clip.name + (loop ? " (loop)" : ""));
         }
 
-        public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip clip) => Debug.Log("Sound: " + clip.name);
     }
 
@@ -234,7 +233,6 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public override string ToString() => $"({x:0.0}, {y:0.0}, {z:0.0})";
     }
 
     public struct Quaternion
@@ -258,7 +256,6 @@ namespace UnityEngine
     {
         public static float deltaTime => Engine.FrameTime;
         public static float fixedDeltaTime => Engine.FrameTime;
-        public static float time => Engine.frame * Engine.FrameTime;
         public static int frameCount => Engine.frame;
     }
 
