@@ -100,13 +100,18 @@ namespace UnityEngine
         internal Component Add(Component c)
         {
             c.go = this;
-            if (c is Transform t && transform != null)
+            if (c is Transform t)
             {
-                t.SetParent(transform.parent);
-                transform.SetParent(null);
-                comps.Remove(transform);
+                // A new transform, such as a RectTransform, takes the place of the one there.
+                if (transform != null)
+                {
+                    t.SetParent(transform.parent);
+                    transform.SetParent(null);
+                    comps.Remove(transform);
+                }
+                transform = t;
+                comps.Insert(0, t);
             }
-            if (c is Transform) { transform = (Transform)c; comps.Insert(0, c); }
             else comps.Add(c);
             if (c is MonoBehaviour && !Engine.loading && activeInHierarchy) Engine.Awaken(this);
             return c;
