@@ -174,9 +174,12 @@ public class GDK_LevelSelection : MonoBehaviour
     void SelectLevel(int Level)
     {
         GameManager.Instance.CurrentLevel = Level;
-        // Level is 1-based, so LevelInfo must have at least as many entries as the highest level
-        // that can be selected, or this throws.
-        InfoText.text = LevelInfo[Level - 1];
+        // Level is 1-based, so with level info on, LevelInfo must have at least as many entries as
+        // the highest level that can be selected, or this throws.
+        if (EnableLevelInfo)
+        {
+            InfoText.text = LevelInfo[Level - 1];
+        }
 
         SwitchLevelState(Level);
     }

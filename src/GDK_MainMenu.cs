@@ -173,7 +173,7 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
     void Update()
     {
         //Back Button Pressed
-        if (Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape))
+        if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
         {
             OpenExitScreen();
         }
@@ -388,9 +388,8 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
                 PhotonNetwork.CurrentRoom.IsOpen = false;
                 PhotonNetwork.CurrentRoom.IsVisible = false;
             }
-
-            CancelInvoke("WaitForPlayers");
         }
+        CancelInvoke("WaitForPlayers");
         PhotonNetwork.Disconnect();
     }
 

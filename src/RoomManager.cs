@@ -176,10 +176,7 @@ public class RoomManager : MonoBehaviourPunCallbacks
     }
     public void disconnecttheplayer() // disconnect button
     {
-        if (PhotonNetwork.IsMasterClient)
-        {
-            CancelInvoke("clocktime"); // cancel the invoke message, so it doesnt invoke in destroy state.
-        }
+        CancelInvoke("clocktime"); // cancel the invoke message, so it doesnt invoke in destroy state.
         // There is a 1 second delay before disconnecting, then the main menu loads asynchronously.
         StartCoroutine(Disconnect(1));
     }
@@ -191,13 +188,14 @@ public class RoomManager : MonoBehaviourPunCallbacks
     }
     private void OnTriggerEnter(Collider other) // Disqualification.
     {
-        // Only objects tagged "Player" are knocked out. Setting alive to false stops the panel
-        // from showing more than once.
-        if (other.gameObject.tag == "Player")
+        // Only this client's own player, tagged "Player", is knocked out here. Setting alive to false stops
+        // the panel from showing more than once, and player_won to false keeps the win from coming at 0:00.
+        if (other.gameObject.tag == "Player" && other.GetComponent<PhotonView>().IsMine)
         {
             _GameStateText.text = "GAMEOVER"; // Set Text Dead
             other.gameObject.SetActive(false); // Disable the player, as his dead
             alive = false; // No need for disqualification.
+            player_won = false;
             _sound.PlayOneShot(_lose); // Play Sound, oh noo we lost WOMP WOMP
             ShowDisconnectPanel(); // As soon as the player is dead, the panel that asks for replay and lobby is activated
         }

@@ -274,7 +274,8 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static bool GetKey(KeyCode key) => Engine.keys.Contains(key);
+        // A key that the host holds goes down for one frame.
+        public static bool GetKeyDown(KeyCode key) => Engine.keys.Contains(key);
     }
 
     public static class Application

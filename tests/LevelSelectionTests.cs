@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -32,6 +33,19 @@ public class LevelSelectionTests : GameTest
         Run("click Next");
         Assert.Equal(Scenes.GamePlay, GameManager.Instance.NextSceneToLoad);
         Until(() => Engine.Scene == "LoadingScreen");
+    }
+
+    [Fact]
+    public void WithLevelInfoOffAndNoInfoTheLevelsStillWork()
+    {
+        Engine.Load("LevelSelection");
+        var selection = Get<GDK_LevelSelection>("LevelSelection");
+        typeof(GDK_LevelSelection).GetField("EnableLevelInfo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(selection, false);
+        typeof(GDK_LevelSelection).GetField("LevelInfo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(selection, new string[0]);
+        Engine.Frame();
+        Assert.False(Active("InfoPanel"));
+        Run("click 3");
+        Assert.Equal("3", Find("HighlightState").transform.parent.gameObject.name);
     }
 
     [Fact]

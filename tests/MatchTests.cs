@@ -31,14 +31,18 @@ public class MatchTests : GameTest
         Assert.False(PhotonNetwork.CurrentRoom.IsOpen || PhotonNetwork.CurrentRoom.IsVisible);
     }
 
-    [Fact]
-    public void CloseDisconnectsAndHidesTheServerPanel()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CloseDisconnectsStopsTheCountdownAndHidesTheServerPanel(bool inAnotherPlayersRoom)
     {
+        if (inAnotherPlayersRoom) Room.Open("Carol").CustomProperties["StartTime"] = 30f;
         Named("Alice");
         Run("click Play", "wait 0.1", "click Close");
         Assert.False(PhotonNetwork.IsConnected);
         Run("wait 5");
         Assert.False(Active("ServerPanel"));
+        Assert.DoesNotContain("Exception", Log.ToString());
     }
 
     [Fact]
@@ -79,6 +83,10 @@ public class MatchTests : GameTest
         Assert.False(Find("Player(Clone)").activeSelf);
         Assert.True(Active("DisconnectPanel"));
         Assert.Contains("Sound: Lose", Log.ToString());
+        Run("wait 121");
+        Assert.Equal("00:00", TextOf("TimeText"));
+        Assert.Equal("GAMEOVER", TextOf("GameState"));
+        Assert.DoesNotContain("Sound: Win", Log.ToString());
         Run("click Lobby");
         Until(() => Engine.Scene == "MainMenu");
         Assert.False(PhotonNetwork.IsConnected);
@@ -116,7 +124,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void OnlyTheOwnerHidesItsBodyAndOnlyRemoteCopiesTurnOffCameraAndScripts()
+    public void OnlyTheOwnerHidesItsBodyAndLosesInTheFallZoneAndOnlyRemoteCopiesTurnOffCameraAndScripts()
     {
         StartRound();
         Run("wait 2.1");
@@ -128,6 +136,8 @@ public class MatchTests : GameTest
         Assert.True(mine._Camera.gameObject.activeSelf && mine.GetComponent<ColliderScript>().enabled);
         Assert.True(remote.GetComponentInChildren<SkinnedMeshRenderer>().enabled);
         Assert.False(remote._Camera.gameObject.activeSelf || remote.GetComponent<ColliderScript>().enabled);
+        Find("FallZone").SendMessage("OnTriggerEnter", remote.GetComponent<Collider>());
+        Assert.Equal("", TextOf("GameState"));
 
         mine.gameObject.SendMessage("OnTriggerEnter", Get<Collider>("FallZone"));
         var sent = new PhotonStream(true, null);
