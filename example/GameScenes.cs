@@ -166,7 +166,7 @@ public static class GameScenes
     }
 
     /// <summary>Sets serialized fields, private ones too, from name and value pairs.</summary>
-    static void Set(object component, params object[] fields)
+    public static void Set(object component, params object[] fields)
     {
         for (int i = 0; i < fields.Length; i += 2)
             component.GetType().GetField((string)fields[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, fields[i + 1]);

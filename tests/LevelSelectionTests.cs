@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -39,9 +38,7 @@ public class LevelSelectionTests : GameTest
     public void WithLevelInfoOffAndNoInfoTheLevelsStillWork()
     {
         Engine.Load("LevelSelection");
-        var selection = Get<GDK_LevelSelection>("LevelSelection");
-        typeof(GDK_LevelSelection).GetField("EnableLevelInfo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(selection, false);
-        typeof(GDK_LevelSelection).GetField("LevelInfo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(selection, new string[0]);
+        GameScenes.Set(Get<GDK_LevelSelection>("LevelSelection"), "EnableLevelInfo", false, "LevelInfo", new string[0]);
         Engine.Frame();
         Assert.False(Active("InfoPanel"));
         Run("click 3");
