@@ -94,7 +94,7 @@ public class GDK_LoadingScreen : MonoBehaviour
         }
     }
 
-    #region Corotines
+    #region Coroutines
     IEnumerator StartLevelLoad()
     {
         yield return new WaitForSeconds(DelayTime);

@@ -80,8 +80,6 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
     private AdTypes AdType;
     private Scenes CurrentScene;
 
-    #region NewCode   
-
     private bool sceneload;
     byte MaxPlayersPerRoom = 5;
     RoomOptions RO;
@@ -92,7 +90,7 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
     private float timetostart = 30;
     private bool changelevel;
     ExitGames.Client.Photon.Hashtable _roomprops = new ExitGames.Client.Photon.Hashtable();
-    #endregion
+
     #region Initialization
     //Awake is called when the script instance is being loaded.
     void Awake()
@@ -373,8 +371,6 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
     }
 
 
-    #region New Code
-
     public void Disconnect()
     {
         // A master leaving alone closes and hides the room with zero time-to-live, so later
@@ -529,6 +525,4 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
             _TimeText.text = "SERVER IS CHANGING LEVEL...";
         }
     }
-
-    #endregion
 }
