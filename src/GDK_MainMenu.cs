@@ -225,20 +225,20 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
 
     public void ShareGame()
     {
-        string BuggerName = string.Empty;
+        string StoreName = string.Empty;
 
         //Check if build is on Amazon 
         if(GDKSettings.IsAmazonDevice())
         {
-            BuggerName = "Amazon AppStore";
+            StoreName = "Amazon AppStore";
         }
         else
         {
-            BuggerName = "Google Play Store";
+            StoreName = "Google Play Store";
         }
 
         ShareSheet Share = new ShareSheet();
-        Share.Text = Application.productName + " - " + BuggerName + "\n" + ShareMessage;
+        Share.Text = Application.productName + " - " + StoreName + "\n" + ShareMessage;
         Share.URL = GDKSettings.GetRateUsURL();
 
         NPBinding.UI.SetPopoverPointAtLastTouchPosition();
@@ -389,7 +389,7 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
         PhotonNetwork.Disconnect();
     }
 
-    IEnumerator DC(float sec)
+    IEnumerator HideServerPanel(float sec)
     {
         yield return new WaitForSeconds(sec);
         ServerPanel.SetActive(false);
@@ -415,7 +415,7 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
     public override void OnDisconnected(Photon.Realtime.DisconnectCause cause)
     {
         _TimeText.text = "DISCONNECTED \n RETURNING TO MAINMENU...";
-        StartCoroutine(DC(5));
+        StartCoroutine(HideServerPanel(5));
     }
 
     public override void OnConnectedToMaster()

@@ -30,14 +30,13 @@ public class GamePlay : MonoBehaviour
             {
                 if (interval >= randomDelay)
                 {
-                    PhotonView photonView = PhotonView.Get(this);
-                    int r = Random.Range(0, Spawnpoint.Length);
+                    int spawnPointIndex = Random.Range(0, Spawnpoint.Length);
                     // Each shot turns the cone 45 degrees, cycling through eight headings.
                     Cone.transform.Rotate(0f, 45f, 0f);
-                    int k = Random.Range(0, SceneObject.Length);
+                    int ballIndex = Random.Range(0, SceneObject.Length);
                     // Targets the master client, which is the sender itself, so only the host
                     // spawns.
-                    photonView.RPC("spawnball", RpcTarget.MasterClient, r, k);
+                    PhotonView.Get(this).RPC("spawnball", RpcTarget.MasterClient, spawnPointIndex, ballIndex);
                     interval = 0;
                     // Delay drops from 3 to 2.5 to 2 seconds as the timer runs down; values
                     // between bands keep the previous delay.
@@ -62,21 +61,21 @@ public class GamePlay : MonoBehaviour
         }
     }
     [PunRPC]
-    void spawnball(int i, int k)
+    void spawnball(int spawnPointIndex, int ballIndex)
     {
         // Other ball types keep the last power chosen.
-        if (k == 0)
+        if (ballIndex == 0)
         {
             power = Random.Range(800f, 1200f);
         }
-        else if (k == 1)
+        else if (ballIndex == 1)
         {
             power = Random.Range(900f, 1500f);
         }
-        GameObject Sceneobj = PhotonNetwork.InstantiateSceneObject(
-           SceneObject[k].name, Spawnpoint[i].position, Quaternion.identity);
+        GameObject ball = PhotonNetwork.InstantiateSceneObject(
+           SceneObject[ballIndex].name, Spawnpoint[spawnPointIndex].position, Quaternion.identity);
 
         // Impulse grows with distance to the cone.
-        Sceneobj.GetComponent<Rigidbody>().AddForce((Cone.transform.position - Sceneobj.transform.position) * power, ForceMode.Impulse);
+        ball.GetComponent<Rigidbody>().AddForce((Cone.transform.position - ball.transform.position) * power, ForceMode.Impulse);
     }
 }
