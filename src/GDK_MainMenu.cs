@@ -436,7 +436,7 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
     public override void OnJoinRandomFailed(short returnCode, string message)
     {
         RoomOptions ro = new RoomOptions();
-        ro.MaxPlayers = 5;
+        ro.MaxPlayers = MaxPlayersPerRoom;
 
         PhotonNetwork.CreateRoom(null, ro, null);
     }
@@ -463,8 +463,7 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
         }
         // A local tick runs every second; the RPC asks the master to tick straight away.
         InvokeRepeating("WaitForPlayers", 1, 1);
-        PhotonView View = PhotonView.Get(this);
-        View.RPC("WaitForPlayers",RpcTarget.MasterClient);
+        PhotonView.Get(this).RPC("WaitForPlayers",RpcTarget.MasterClient);
     }
     public override void OnRoomPropertiesUpdate(ExitGames.Client.Photon.Hashtable propertiesThatChanged)
     {
