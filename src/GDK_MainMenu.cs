@@ -89,7 +89,7 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
     private float LevelTime = 30;
     private float timetostart = 30;
     private bool changelevel;
-    ExitGames.Client.Photon.Hashtable _roomprops = new ExitGames.Client.Photon.Hashtable();
+    Hashtable _roomprops = new Hashtable();
 
     #region Initialization
     //Awake is called when the script instance is being loaded.
@@ -412,7 +412,7 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
         }
     }
 
-    public override void OnDisconnected(Photon.Realtime.DisconnectCause cause)
+    public override void OnDisconnected(DisconnectCause cause)
     {
         _TimeText.text = "DISCONNECTED \n RETURNING TO MAINMENU...";
         StartCoroutine(HideServerPanel(5));
@@ -465,7 +465,7 @@ public class GDK_MainMenu : MonoBehaviourPunCallbacks
         InvokeRepeating("WaitForPlayers", 1, 1);
         PhotonView.Get(this).RPC("WaitForPlayers",RpcTarget.MasterClient);
     }
-    public override void OnRoomPropertiesUpdate(ExitGames.Client.Photon.Hashtable propertiesThatChanged)
+    public override void OnRoomPropertiesUpdate(Hashtable propertiesThatChanged)
     {
         base.OnRoomPropertiesUpdate(propertiesThatChanged);
     }

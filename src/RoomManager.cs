@@ -112,7 +112,7 @@ public class RoomManager : MonoBehaviourPunCallbacks
             // Once alive is false, after a win or loss, the players-left text stops updating.
             if ((playerJoined) && (alive == true)) // in case app quits or in lobby, player doesnt need to be disqualified.
             {
-                _lobbyCamera.gameObject.SetActive(false); // disabling the lobby camera.
+                _lobbyCamera.SetActive(false); // disabling the lobby camera.
                 _playersLeft.text = "PLAYERS LEFT: " + PhotonNetwork.CurrentRoom.PlayerCount.ToString() + " / " + totalplayers.ToString();  // Setting the UI Text of Players left.
             }
         }
